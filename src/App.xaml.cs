@@ -13,7 +13,7 @@ namespace MegaVeresiyeTakip
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            VeritabaniSisteminiKur();
+            VeritabaniIslemleri.VeritabaniniHazirla();
         }
 
         // Veritabanı Kurulum Kontrolü

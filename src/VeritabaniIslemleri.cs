@@ -283,7 +283,7 @@ namespace MegaVeresiyeTakip
                     cmd.Parameters.AddWithValue("@tip", islemTipi);
                     cmd.Parameters.AddWithValue("@tutar", (double)tutar);
                     cmd.Parameters.AddWithValue("@not", aciklama);
-                    cmd.Parameters.AddWithValue("@tarih", DateTime.Now.ToString("dd.MM.yyyy HH:mm"));
+                    cmd.Parameters.AddWithValue("@tarih", DateTime.Now.ToString("yyyy-MM-dd"));
                     cmd.ExecuteNonQuery();
                 }
             }
