@@ -330,7 +330,7 @@ namespace MegaVeresiyeTakip
                     {
                         cmd.Parameters.AddWithValue("@p1", txtYeniKadi.Text.Trim());
                         cmd.Parameters.AddWithValue("@p3", rol);
-                        if (!isEditMode || !string.IsNullOrEmpty(txtYeniSifre.Password)) cmd.Parameters.AddWithValue("@p2", txtYeniSifre.Password.Trim());
+                        if (!isEditMode || !string.IsNullOrEmpty(txtYeniSifre.Password)) cmd.Parameters.AddWithValue("@p2", VeritabaniIslemleri.SifreOzetle(txtYeniSifre.Password.Trim()));
                         if (isEditMode) cmd.Parameters.AddWithValue("@id", selectedUserId);
                         cmd.ExecuteNonQuery();
                     }

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.Windows;
 
 namespace MegaVeresiyeTakip
@@ -28,17 +27,7 @@ namespace MegaVeresiyeTakip
                 try
                 {
                     // Kişinin veritabanındaki güncel bakiyesini oku
-                    decimal mevcutBakiye = 0m;
-                    using (SQLiteConnection conn = VeritabaniIslemleri.BaglantiAl())
-                    {
-                        conn.Open();
-                        using (SQLiteCommand cmd = new SQLiteCommand("SELECT Bakiye FROM Musteriler WHERE ID = @id", conn))
-                        {
-                            cmd.Parameters.AddWithValue("@id", _kisiId);
-                            object sonuc = cmd.ExecuteScalar();
-                            if (sonuc != null && sonuc != DBNull.Value) mevcutBakiye = Convert.ToDecimal(sonuc);
-                        }
-                    }
+                    decimal mevcutBakiye = VeritabaniIslemleri.BakiyeGetir(_kisiId);
 
                     // 1. ADIM: Borç eklendiği için bakiye artar
                     VeritabaniIslemleri.BakiyeGuncelle(_kisiId, mevcutBakiye + tutar, txtAciklama.Text);

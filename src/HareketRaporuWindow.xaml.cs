@@ -157,7 +157,7 @@ namespace MegaVeresiyeTakip
             wnd.Owner = this;
             if (wnd.ShowDialog() == true)
             {
-                VerileriYukle();
+                FiltreliYukle();
                 // The owning main window is refreshed only when it is a MainWindow, so its summary
                 // reflects the change.
                 if (this.Owner is MainWindow ana) ana.Guncelle();
@@ -185,7 +185,7 @@ namespace MegaVeresiyeTakip
                             cmd.ExecuteNonQuery();
                         }
                     }
-                    VerileriYukle();
+                    FiltreliYukle();
                     if (this.Owner is MainWindow ana) ana.Guncelle();
                 }
                 catch (Exception ex) { MessageBox.Show("Silme hatası: " + ex.Message); }
@@ -204,6 +204,13 @@ namespace MegaVeresiyeTakip
             VerileriYukle(dpBaslangic.SelectedDate.Value.ToString("yyyy-MM-dd"), dpBitis.SelectedDate.Value.ToString("yyyy-MM-dd"));
         }
 
+        // Reloads after a change with the range the date pickers show, so the grid and the
+        // printout keep matching the visible filter.
+        void FiltreliYukle()
+        {
+            VerileriYukle(dpBaslangic.SelectedDate?.ToString("yyyy-MM-dd") ?? "", dpBitis.SelectedDate?.ToString("yyyy-MM-dd") ?? "");
+        }
+
         private void btnFiltreSifirla_Click(object sender, RoutedEventArgs e)
         {
             dpBaslangic.SelectedDate = null;
@@ -218,7 +225,7 @@ namespace MegaVeresiyeTakip
             wnd.Owner = this;
             if (wnd.ShowDialog() == true)
             {
-                VerileriYukle();
+                FiltreliYukle();
                 if (this.Owner is MainWindow ana) ana.Guncelle();
             }
         }
@@ -229,20 +236,10 @@ namespace MegaVeresiyeTakip
             {
                 this.Cursor = Cursors.Wait;
 
-                decimal borc = 0, odeme = 0;
-                // The totals come from the rows currently in the grid, so an active date filter
-                // narrows them. For example, debts of 500 and payments of 800 in view give a
-                // netBakiye of 300.
-                var ds = dgHareketler.ItemsSource as List<RaporHareket>;
-                if (ds != null)
-                {
-                    borc = ds.Sum(x => x.Borc);
-                    odeme = ds.Sum(x => x.Odeme);
-                }
-
-                // The sign is dropped, so the dialog cannot tell an overpayment from a remaining
-                // debt.
-                decimal netBakiye = Math.Abs(borc - odeme);
+                // The balance is the person's stored Bakiye, as the main window passes it, so an
+                // active date filter does not narrow it. The sign is kept, so an overpayment
+                // (negative) is not taken for a remaining debt.
+                decimal netBakiye = VeritabaniIslemleri.BakiyeGetir(_kisiId);
 
                 // Firmanın tipini pencere başlığından tespit et
                 string firmaTip = this.Title.ToUpper().Contains("TOPTANCI") ? "TOPTANCI" : "MÜŞTERİ";
@@ -252,6 +249,7 @@ namespace MegaVeresiyeTakip
                     Id = _kisiId,
                     AdSoyad = _adSoyad,
                     Tip = firmaTip,
+                    Borc = firmaTip == "TOPTANCI" ? netBakiye : 0, // ToptanciOdemeWindow bakiyeyi Borc'tan gösterir
                     Bakiye = netBakiye
                 };
 
@@ -259,13 +257,13 @@ namespace MegaVeresiyeTakip
                 {
                     ToptanciOdemeWindow wnd = new ToptanciOdemeWindow(hizliMusteri);
                     wnd.Owner = this;
-                    if (wnd.ShowDialog() == true) VerileriYukle();
+                    if (wnd.ShowDialog() == true) FiltreliYukle();
                 }
                 else
                 {
                     MusteriTahsilatWindow wnd = new MusteriTahsilatWindow(hizliMusteri);
                     wnd.Owner = this;
-                    if (wnd.ShowDialog() == true) VerileriYukle();
+                    if (wnd.ShowDialog() == true) FiltreliYukle();
                 }
 
                 // The main window is refreshed even when the payment dialog was cancelled.

@@ -39,16 +39,15 @@ namespace MegaVeresiyeTakip
                 using (SQLiteConnection baglanti = VeritabaniIslemleri.BaglantiAl())
                 {
                     baglanti.Open();
-                    // SQL Sorgusu: Kullanıcı tablosunda uyuşan ad ve şifre var mı?
-                    string sorgu = "SELECT ID, Rol, KullaniciAdi FROM Kullanicilar WHERE KullaniciAdi=@p1 AND Sifre=@p2";
+                    // SQL Sorgusu: Kullanıcıyı bul, şifresini kayıtlı özetle karşılaştır
+                    string sorgu = "SELECT ID, Rol, KullaniciAdi, Sifre FROM Kullanicilar WHERE KullaniciAdi=@p1";
                     using (SQLiteCommand komut = new SQLiteCommand(sorgu, baglanti))
                     {
                         komut.Parameters.AddWithValue("@p1", kadi);
-                        komut.Parameters.AddWithValue("@p2", sifre);
 
                         using (SQLiteDataReader dr = komut.ExecuteReader())
                         {
-                            if (dr.Read())
+                            if (dr.Read() && VeritabaniIslemleri.SifreDogrula(sifre, dr["Sifre"]?.ToString()))
                             {
                                 // --- BAŞARILI GİRİŞ ---
                                 // Giriş Yapanın Bilgilerini Al

@@ -62,13 +62,13 @@ namespace MegaVeresiyeTakip
                 using (SQLiteCommand komut = new SQLiteCommand(sqlAyarlar, baglanti)) komut.ExecuteNonQuery();
 
                 string adminKontrol = "SELECT COUNT(*) FROM Kullanicilar WHERE KullaniciAdi='Mega'";
-                SQLiteCommand cmdKontrol = new SQLiteCommand(adminKontrol, baglanti);
-                if (Convert.ToInt32(cmdKontrol.ExecuteScalar()) == 0)
-                {
-                    string sqlAdmin = "INSERT INTO Kullanicilar (KullaniciAdi, Sifre, Rol) VALUES ('Mega', 'CHANGE_ME_PASSWORD', 'Admin')";
-                    SQLiteCommand cmdAdmin = new SQLiteCommand(sqlAdmin, baglanti);
-                    cmdAdmin.ExecuteNonQuery();
-                }
+                using (SQLiteCommand cmdKontrol = new SQLiteCommand(adminKontrol, baglanti))
+                    if (Convert.ToInt32(cmdKontrol.ExecuteScalar()) == 0)
+                    {
+                        string sqlAdmin = "INSERT INTO Kullanicilar (KullaniciAdi, Sifre, Rol) VALUES ('Mega', 'CHANGE_ME_PASSWORD', 'Admin')";
+                        using (SQLiteCommand cmdAdmin = new SQLiteCommand(sqlAdmin, baglanti))
+                            cmdAdmin.ExecuteNonQuery();
+                    }
             }
         }
 
@@ -159,6 +159,23 @@ namespace MegaVeresiyeTakip
             catch { return "HATA"; }
         }
 
+        // --- KULLANICI ŞİFRESİ: tuzlu PBKDF2 özeti ("PBKDF2$tuz$özet") ---
+        public static string SifreOzetle(string sifre)
+        {
+            byte[] tuz = RandomNumberGenerator.GetBytes(16);
+            byte[] ozet = Rfc2898DeriveBytes.Pbkdf2(sifre, tuz, 600000, HashAlgorithmName.SHA256, 32);
+            return "PBKDF2$" + Convert.ToBase64String(tuz) + "$" + Convert.ToBase64String(ozet);
+        }
+
+        public static bool SifreDogrula(string sifre, string kayitli)
+        {
+            string[] parca = (kayitli ?? "").Split('$');
+            // Özetsiz eski kayıtlar (ör. ilk kurulumdaki Mega hesabı) düz metin olarak karşılaştırılır
+            if (parca.Length != 3 || parca[0] != "PBKDF2") return sifre == kayitli;
+            byte[] ozet = Rfc2898DeriveBytes.Pbkdf2(sifre, Convert.FromBase64String(parca[1]), 600000, HashAlgorithmName.SHA256, 32);
+            return CryptographicOperations.FixedTimeEquals(ozet, Convert.FromBase64String(parca[2]));
+        }
+
         // --- MÜŞTERİ / HAREKET METOTLARI ---
         public static List<Musteri> TumMusterileriGetir()
         {
@@ -242,6 +259,20 @@ namespace MegaVeresiyeTakip
                     cmd.Parameters.AddWithValue("@tarih", DateTime.Now.ToString("dd.MM.yyyy HH:mm"));
                     cmd.Parameters.AddWithValue("@id", id);
                     cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        public static decimal BakiyeGetir(int id)
+        {
+            using (SQLiteConnection conn = BaglantiAl())
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand("SELECT Bakiye FROM Musteriler WHERE ID = @id", conn))
+                {
+                    cmd.Parameters.AddWithValue("@id", id);
+                    object sonuc = cmd.ExecuteScalar();
+                    return sonuc != null && sonuc != DBNull.Value ? Convert.ToDecimal(sonuc) : 0m;
                 }
             }
         }
@@ -422,6 +453,13 @@ namespace MegaVeresiyeTakip
                     string uygulamaYolu = AppDomain.CurrentDomain.BaseDirectory;
                     string hedefDbYolu = Path.Combine(uygulamaYolu, "MegaVeri.db");
 
+                    // Önce yedeği geçici klasöre açıp dene: bozuk ya da veritabanı içermeyen yedek canlı veriyi sildirmesin
+                    string denemeKlasoru = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                    System.IO.Compression.ZipFile.ExtractToDirectory(dlg.FileName, denemeKlasoru);
+                    bool dbVar = File.Exists(Path.Combine(denemeKlasoru, "MegaVeri.db"));
+                    Directory.Delete(denemeKlasoru, true);
+                    if (!dbVar) throw new FileNotFoundException("Seçilen yedekte MegaVeri.db bulunamadı.");
+
                     // 1. ADIM: Eski veritabanı dosyasını sil
                     if (File.Exists(hedefDbYolu))
                     {
@@ -481,7 +519,7 @@ namespace MegaVeresiyeTakip
                     cmd.Parameters.AddWithValue("@rol", yeniRol);
                     cmd.Parameters.AddWithValue("@id", id);
                     if (!string.IsNullOrWhiteSpace(yeniSifre))
-                        cmd.Parameters.AddWithValue("@sifre", yeniSifre.Trim());
+                        cmd.Parameters.AddWithValue("@sifre", SifreOzetle(yeniSifre.Trim()));
 
                     cmd.ExecuteNonQuery();
                 }

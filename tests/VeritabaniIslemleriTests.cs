@@ -95,7 +95,7 @@ namespace MegaVeresiyeTakip.Tests
         }
 
         [Fact]
-        public void KullaniciGuncelle_BosSifreEskisiniKorur_YeniSifreDegistirir()
+        public void KullaniciGuncelle_BosSifreEskisiniKorur_YeniSifreOzetlenir()
         {
             int id = Convert.ToInt32(Sorgula("SELECT ID FROM Kullanicilar WHERE KullaniciAdi = 'Mega'"));
             string eskiSifre = (string)Sorgula("SELECT Sifre FROM Kullanicilar WHERE ID = @id", ("@id", id));
@@ -103,8 +103,13 @@ namespace MegaVeresiyeTakip.Tests
             VeritabaniIslemleri.KullaniciGuncelle(id, "Kasiyer", "", "Kullanıcı");
             Assert.Equal(eskiSifre, Sorgula("SELECT Sifre FROM Kullanicilar WHERE KullaniciAdi = 'Kasiyer' AND Rol = 'Kullanıcı'"));
 
+            // Giriş ekranı gibi: ilk kurulumdaki düz şifre de, yeni şifrenin özeti de doğrulanır
+            Assert.True(VeritabaniIslemleri.SifreDogrula("CHANGE_ME_PASSWORD", eskiSifre));
             VeritabaniIslemleri.KullaniciGuncelle(id, "Kasiyer", "yeni123", "Kullanıcı");
-            Assert.Equal("yeni123", Sorgula("SELECT Sifre FROM Kullanicilar WHERE ID = @id", ("@id", id)));
+            string kayitli = (string)Sorgula("SELECT Sifre FROM Kullanicilar WHERE ID = @id", ("@id", id));
+            Assert.DoesNotContain("yeni123", kayitli);
+            Assert.True(VeritabaniIslemleri.SifreDogrula("yeni123", kayitli));
+            Assert.False(VeritabaniIslemleri.SifreDogrula("yanlis", kayitli));
         }
 
         [Fact]
