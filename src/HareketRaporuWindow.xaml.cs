@@ -199,13 +199,12 @@ namespace MegaVeresiyeTakip
                 MessageBox.Show("Lütfen her iki tarihi de seçiniz!", "Uyarı", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            // Both dates are formatted as "yyyy-MM-dd" to match the text comparison in
-            // VerileriYukle.
-            VerileriYukle(dpBaslangic.SelectedDate.Value.ToString("yyyy-MM-dd"), dpBitis.SelectedDate.Value.ToString("yyyy-MM-dd"));
+            FiltreliYukle();
         }
 
-        // Reloads after a change with the range the date pickers show, so the grid and the
-        // printout keep matching the visible filter.
+        // Loads the range the date pickers show; the filter button and every reload after a
+        // change use it, so the grid and the printout keep matching the visible filter. Both
+        // dates are formatted as "yyyy-MM-dd" to match the text comparison in VerileriYukle.
         void FiltreliYukle()
         {
             VerileriYukle(dpBaslangic.SelectedDate?.ToString("yyyy-MM-dd") ?? "", dpBitis.SelectedDate?.ToString("yyyy-MM-dd") ?? "");
