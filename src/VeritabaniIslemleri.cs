@@ -163,8 +163,7 @@ namespace MegaVeresiyeTakip
         public static string SifreOzetle(string sifre)
         {
             byte[] tuz = RandomNumberGenerator.GetBytes(16);
-            byte[] ozet = Rfc2898DeriveBytes.Pbkdf2(sifre, tuz, 600000, HashAlgorithmName.SHA256, 32);
-            return "PBKDF2$" + Convert.ToBase64String(tuz) + "$" + Convert.ToBase64String(ozet);
+            return "PBKDF2$" + Convert.ToBase64String(tuz) + "$" + Convert.ToBase64String(OzetHesapla(sifre, tuz));
         }
 
         public static bool SifreDogrula(string sifre, string kayitli)
@@ -172,8 +171,13 @@ namespace MegaVeresiyeTakip
             string[] parca = (kayitli ?? "").Split('$');
             // Özetsiz eski kayıtlar (ör. ilk kurulumdaki Mega hesabı) düz metin olarak karşılaştırılır
             if (parca.Length != 3 || parca[0] != "PBKDF2") return sifre == kayitli;
-            byte[] ozet = Rfc2898DeriveBytes.Pbkdf2(sifre, Convert.FromBase64String(parca[1]), 600000, HashAlgorithmName.SHA256, 32);
-            return CryptographicOperations.FixedTimeEquals(ozet, Convert.FromBase64String(parca[2]));
+            return CryptographicOperations.FixedTimeEquals(OzetHesapla(sifre, Convert.FromBase64String(parca[1])), Convert.FromBase64String(parca[2]));
+        }
+
+        // Özetleme ve doğrulama aynı parametreleri kullanmalı
+        private static byte[] OzetHesapla(string sifre, byte[] tuz)
+        {
+            return Rfc2898DeriveBytes.Pbkdf2(sifre, tuz, 600000, HashAlgorithmName.SHA256, 32);
         }
 
         // --- MÜŞTERİ / HAREKET METOTLARI ---
